@@ -82,9 +82,7 @@ namespace RALNEVAN.OneClickAdvertising
       {
         if (Singleton != null)
         {
-          // Always false here, so the non-rewarded branch always runs and the rewarded argument
-          // has no effect.
-          bool isRewarded = false;
+          bool isRewarded = rewarded;
 
           if (isRewarded)
           {

@@ -259,9 +259,9 @@ string changeablePath;
 changeablePath = Application.dataPath+"/RALNEVAN/[____SAVE]/Config/";
 filePath = changeablePath+configFileName;
 
-// This line decides the path, overriding the one built above; the file name is joined to
-// persistentDataPath without a separator.
-filePath = Application.persistentDataPath+configFileName;
+// This line decides the path, overriding the one built above: the file lies in
+// persistentDataPath.
+filePath = Application.persistentDataPath+"/"+configFileName;
 
 CreateFileIfNotExists(filePath);
 

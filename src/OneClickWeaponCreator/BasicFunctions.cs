@@ -40,6 +40,9 @@ namespace RALNEVAN.OneClickWeaponCreator
             return null;
         }
 
+        public static Transform GetTransformInChildsByName(Transform t, string name) { return RALNEVAN.Basics.BasicFunctions.GetTransformInChildsByName(t, name); }
+        public static GameObject GetGameObjectInChildsByName(Transform t, string name) { return RALNEVAN.Basics.BasicFunctions.GetGameObjectInChildsByName(t, name); }
+
         public static void ShowBasicMessage(string text, float time)
         {
             if (MainHUD.Singleton)

@@ -278,9 +278,9 @@ public class MainCharacter : GenericMainCharacter {
 		// After a hit lands, further hits are ignored for 0.5 s. This covers both damage and
 		// sound, so several bullets in one burst count once.
 		if (timerBetweenReceivedAttacks <= 0.0f) {
-			// Random.Range with ints excludes the max. An empty HitReceivedSoundList gives n = 0
-			// and an out-of-range index.
+			// Random.Range with ints excludes the max. An empty HitReceivedSoundList plays no sound.
 			int n = UnityEngine.Random.Range(0,HitReceivedSoundList.Count);
+			if (n < HitReceivedSoundList.Count)
 				RALNEVAN.Basics.BasicFunctions.PlaySound(FirstPersonCamera.GetComponent<AudioSource>(),HitReceivedSoundList[n],1.0f);	
 			if (AIEnabled == false) {GenerateNewTremor();}
 			receivingShoot = true;

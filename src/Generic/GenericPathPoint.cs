@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace RALNEVAN.Generic
+{
+  /// <summary>
+  /// Base of every point of a route (TrafficVehiclePathPoint).
+  /// </summary>
+  public class GenericPathPoint : MonoBehaviour
+  {
+  }
+}

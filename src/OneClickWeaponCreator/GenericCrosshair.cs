@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace RALNEVAN.OneClickWeaponCreator
+{
+    /// <summary>
+    /// Marks the HUD's crosshair; MainHUD shows and hides its object.
+    /// </summary>
+    public class GenericCrosshair : MonoBehaviour
+    {
+    }
+}

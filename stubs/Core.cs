@@ -1,0 +1,146 @@
+// Stand-in for the engine (UnityEngine): Time, Input, Screen, Cursor, Debug and Application.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float deltaTime { get; internal set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float timeScale { get; set; } = 1;
+		public static float time { get; private set; }
+		public static float timeSinceLevelLoad { get; internal set; }
+		public static int frameCount { get; private set; }
+
+		internal static void Reset()
+		{
+			deltaTime = unscaledDeltaTime = time = timeSinceLevelLoad = 0;
+			fixedDeltaTime = 0.02f; timeScale = 1; frameCount = 0;
+		}
+		internal static void BeginFrame(float dt)
+		{
+			unscaledDeltaTime = dt; deltaTime = dt * timeScale;
+			time += deltaTime; timeSinceLevelLoad += deltaTime; frameCount++;
+		}
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+		Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public TouchPhase phase { get; set; }
+		public int tapCount { get; set; }
+	}
+
+	public class Gyroscope
+	{
+		public bool enabled { get; set; }
+		public Quaternion attitude { get; set; } = Quaternion.identity;
+		public Vector3 rotationRate { get; set; }
+		public Vector3 rotationRateUnbiased { get; set; }
+		public Vector3 gravity { get; set; } = new Vector3(0, -1, 0);
+	}
+
+	// The host sets the state; "Down"/"Up" read true during the one Step after the state changed
+	// (and until the next Step starts); the held state reads at once.
+	public static class Input
+	{
+		class Set<T>
+		{
+			public HashSet<T> held = new HashSet<T>(), before = new HashSet<T>(), down = new HashSet<T>(), up = new HashSet<T>();
+			public void Put(T k, bool on) { if (on) held.Add(k); else held.Remove(k); }
+			public void Frame()
+			{
+				down = new HashSet<T>(held.Except(before));
+				up = new HashSet<T>(before.Except(held));
+				before = new HashSet<T>(held);
+			}
+		}
+		static Set<KeyCode> keys = new Set<KeyCode>();
+		static Set<string> buttons = new Set<string>();
+		static Set<int> mouse = new Set<int>();
+		static Dictionary<string, float> axes = new Dictionary<string, float>();
+		static Touch[] touchList = new Touch[0];
+
+		public static Vector3 mousePosition { get; set; }
+		public static Gyroscope gyro { get; private set; } = new Gyroscope();
+
+		public static void SetKey(KeyCode key, bool held) => keys.Put(key, held);
+		public static void SetButton(string name, bool held) => buttons.Put(name, held);
+		public static void SetMouseButton(int button, bool held) => mouse.Put(button, held);
+		public static void SetAxis(string name, float value) => axes[name] = value;
+		public static void SetTouches(params Touch[] touches) => touchList = touches;
+
+		public static bool GetKey(KeyCode key) => keys.held.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => keys.down.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => keys.up.Contains(key);
+		public static bool GetButton(string name) => buttons.held.Contains(name);
+		public static bool GetButtonDown(string name) => buttons.down.Contains(name);
+		public static bool GetButtonUp(string name) => buttons.up.Contains(name);
+		public static bool GetMouseButton(int button) => mouse.held.Contains(button);
+		public static bool GetMouseButtonDown(int button) => mouse.down.Contains(button);
+		public static bool GetMouseButtonUp(int button) => mouse.up.Contains(button);
+		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
+		public static int touchCount => touchList.Length;
+		public static Touch GetTouch(int index) => touchList[index];
+		public static Touch[] touches => touchList.ToArray();
+
+		internal static void BeginFrame() { keys.Frame(); buttons.Frame(); mouse.Frame(); }
+		internal static void Clear()
+		{
+			keys = new Set<KeyCode>(); buttons = new Set<string>(); mouse = new Set<int>();
+			axes.Clear(); touchList = new Touch[0]; mousePosition = Vector3.zero; gyro = new Gyroscope();
+		}
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+	}
+
+	public enum CursorLockMode { None, Locked, Confined }
+
+	public static class Cursor
+	{
+		public static bool visible { get; set; } = true;
+		public static CursorLockMode lockState { get; set; }
+	}
+
+	public static class Debug
+	{
+		// Warnings logged since EngineHost.Reset.
+		public static int warningCount;
+		public static void Log(object message) => System.Console.WriteLine(message);
+		public static void Log(object message, Object context) => Log(message);
+		public static void LogWarning(object message) { warningCount++; System.Console.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message, Object context) => LogWarning(message);
+		public static void LogError(object message) => System.Console.WriteLine("Error: " + message);
+		public static void LogError(object message, Object context) => LogError(message);
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
+	}
+
+	public static class Application
+	{
+		static string Temp(string n) => System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "engine-standin", n)).FullName;
+		static string persistent, data;
+		public static string persistentDataPath { get => persistent ??= Temp("persistent"); set => persistent = value; }
+		public static string dataPath { get => data ??= Temp("data"); set => data = value; }
+	}
+}

@@ -17,7 +17,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			deltaTime = unscaledDeltaTime = time = timeSinceLevelLoad = 0;
-			fixedDeltaTime = 0.02f; timeScale = 1; frameCount = 0;
+			fixedDeltaTime = 0.02f; timeScale = 1; // frameCount goes on counting, as the engine's does
 		}
 		internal static void BeginFrame(float dt)
 		{

@@ -37,9 +37,6 @@ namespace Example
     public static void Begin()
     {
       EngineHost.Reset();
-      // The on-screen buttons' held/released state is keyed on frameCount, which Reset restarts.
-      foreach (System.Reflection.FieldInfo f in typeof(RALNEVANCrossPlatformInputManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
-        f.FieldType.GetMethod("Clear").Invoke(f.GetValue(null), null);
       MainCharacter.MainCharacterList.Clear();
       GenericSceneConfiguration.PAUSE_MODE = GenericSceneConfiguration.SHOP_MODE = false;
       GenericSceneConfiguration.DIFFICULTY_MODE = GenericSceneConfiguration.Difficulty.easy;

@@ -23,6 +23,16 @@ namespace RALNEVAN.OneClickWeaponCreator
             Load();
         }
 
+        // A button that is hidden or destroyed while pressed is let go.
+        void OnDisable()
+        {
+            if (pressed)
+            {
+                pressed = false;
+                RALNEVANCrossPlatformInputManager.SetButtonUp(name);
+            }
+        }
+
         protected virtual void Load()
         {
             fading = 0f;

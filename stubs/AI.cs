@@ -1,8 +1,9 @@
 // Stand-in for the engine (UnityEngine.AI): a navigation agent that walks straight to its destination (no navmesh).
 namespace UnityEngine.AI
 {
-	/// <summary>Moves its transform in the horizontal plane straight towards its destination at `speed`,
-	/// stopping at stoppingDistance; turns to face its motion when updateRotation is set.</summary>
+	/// <summary>Each frame moves its transform in the horizontal plane straight towards its destination by
+	/// `speed` × the frame's deltaTime (game time), stopping at stoppingDistance; turns to face its motion
+	/// when updateRotation is set.</summary>
 	public class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f, stoppingDistance, baseOffset;
@@ -11,17 +12,11 @@ namespace UnityEngine.AI
 		public bool hasPath { get; private set; }
 		Vector3 target;
 
-		public Vector3 destination { get { return target; } set { SetDestination(value); } }
 		public bool SetDestination(Vector3 target) { this.target = target; hasPath = true; return true; }
 		public void ResetPath() { hasPath = false; }
 		public void Resume() { isStopped = false; }
 
-		public float remainingDistance
-		{
-			get { if (!hasPath) return 0f; Vector3 d = target - transform.position; d.y = 0f; return d.magnitude; }
-		}
-
-		protected internal override void EngineFixedStep(float dt)
+		protected internal override void EngineFrameStep(float dt)
 		{
 			velocity = Vector3.zero;
 			if (!hasPath || isStopped) return;

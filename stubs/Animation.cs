@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+	public enum AnimatorCullingMode { AlwaysAnimate = 0, CullCompletely = 2 }
 
 	public struct AnimatorStateInfo
 	{
@@ -25,7 +25,7 @@ namespace UnityEngine
 		List<Layer> layers = new List<Layer>();
 		Vector3[] ikPosition = new Vector3[4];
 		Quaternion[] ikRotation = { Quaternion.identity, Quaternion.identity, Quaternion.identity, Quaternion.identity };
-		float[] ikPositionWeight = new float[4], ikRotationWeight = new float[4];
+		float[] ikPositionWeight = new float[4];
 
 		Layer GetLayer(int layer)
 		{
@@ -58,11 +58,10 @@ namespace UnityEngine
 		public bool IsInTransition(int layerIndex) { return GetLayer(layerIndex).transition > 0f; }
 
 		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { ikPositionWeight[(int)goal] = value; }
-		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { ikRotationWeight[(int)goal] = value; }
+		public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { ikPosition[(int)goal] = goalPosition; }
 		public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { ikRotation[(int)goal] = goalRotation; }
 		public float GetIKPositionWeight(AvatarIKGoal goal) { return ikPositionWeight[(int)goal]; }
-		public float GetIKRotationWeight(AvatarIKGoal goal) { return ikRotationWeight[(int)goal]; }
 		public Vector3 GetIKPosition(AvatarIKGoal goal) { return ikPosition[(int)goal]; }
 		public Quaternion GetIKRotation(AvatarIKGoal goal) { return ikRotation[(int)goal]; }
 

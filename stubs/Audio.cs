@@ -4,14 +4,10 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-		}
 	}
 
 	/// <summary>Play starts its clip, which plays for the clip's length (scaled by pitch) unless it loops.
-	/// playCount and lastPlayedClip let the host read what was played (Play and PlayOneShot).</summary>
+	/// playCount lets the host read how often a clip was played (Play and PlayOneShot).</summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
@@ -19,14 +15,12 @@ namespace UnityEngine
 		public bool loop, playOnAwake = true;
 		public bool isPlaying { get; private set; }
 		public int playCount;
-		public AudioClip lastPlayedClip;
 
 		public void Play()
 		{
 			time = 0f;
 			isPlaying = clip != null;
 			playCount++;
-			lastPlayedClip = clip;
 		}
 
 		// As in the engine, a playOnAwake source with a clip starts whenever it becomes enabled, and stops when disabled.
@@ -35,11 +29,7 @@ namespace UnityEngine
 
 		public void Stop() { isPlaying = false; time = 0f; }
 
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
-		{
-			playCount++;
-			lastPlayedClip = oneShot;
-		}
+		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { playCount++; }
 
 		protected internal override void EngineFrameStep(float dt)
 		{

@@ -28,33 +28,20 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-		Mouse0 = 323, Mouse1, Mouse2
+		Return = 13, Escape = 27,
+		A = 97, C = 99, D = 100, E = 101, Q = 113, R = 114, S = 115, W = 119,
+		UpArrow = 273, DownArrow = 274,
+		RightShift = 303, LeftShift = 304
 	}
-
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public class Gyroscope
 	{
 		public bool enabled { get; set; }
-		public Quaternion attitude { get; set; } = Quaternion.identity;
-		public Vector3 rotationRate { get; set; }
-		public Vector3 rotationRateUnbiased { get; set; }
-		public Vector3 gravity { get; set; } = new Vector3(0, -1, 0);
 	}
 
 	// The host sets the state; "Down"/"Up" read true during the one Step after the state changed
@@ -89,17 +76,14 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) => keys.held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => keys.down.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => keys.up.Contains(key);
 		public static bool GetButton(string name) => buttons.held.Contains(name);
 		public static bool GetButtonDown(string name) => buttons.down.Contains(name);
 		public static bool GetButtonUp(string name) => buttons.up.Contains(name);
 		public static bool GetMouseButton(int button) => mouse.held.Contains(button);
-		public static bool GetMouseButtonDown(int button) => mouse.down.Contains(button);
 		public static bool GetMouseButtonUp(int button) => mouse.up.Contains(button);
 		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
 		public static int touchCount => touchList.Length;
 		public static Touch GetTouch(int index) => touchList[index];
-		public static Touch[] touches => touchList.ToArray();
 
 		internal static void BeginFrame() { keys.Frame(); buttons.Frame(); mouse.Frame(); }
 		internal static void Clear()
@@ -115,7 +99,7 @@ namespace UnityEngine
 		public static int height { get; set; } = 720;
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 
 	public static class Cursor
 	{
@@ -125,14 +109,7 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		// Warnings logged since EngineHost.Reset.
-		public static int warningCount;
 		public static void Log(object message) => System.Console.WriteLine(message);
-		public static void Log(object message, Object context) => Log(message);
-		public static void LogWarning(object message) { warningCount++; System.Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) => LogWarning(message);
-		public static void LogError(object message) => System.Console.WriteLine("Error: " + message);
-		public static void LogError(object message, Object context) => LogError(message);
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
 	}
 

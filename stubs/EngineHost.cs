@@ -33,7 +33,6 @@ namespace UnityEngine
 			SceneManager.active = new Scene(null, 0);
 			Screen.width = 1280; Screen.height = 720;
 			Cursor.visible = true; Cursor.lockState = CursorLockMode.None;
-			Debug.warningCount = 0;
 		}
 
 		public static void Run(float seconds, float dt = 0.02f)
@@ -154,24 +153,17 @@ namespace UnityEngine
 	{
 		static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-		internal static Object Clone(Object original, Transform parent, bool place, Vector3 pos, Quaternion rot)
+		internal static Object Clone(Object original, bool place, Vector3 pos, Quaternion rot)
 		{
-			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src == null) return original.ShallowCopy();
+			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CopyTree(src, map);
 			root.name = src.name + "(Clone)";
 			foreach (var pair in map.ToArray())
 				if (pair.Key is Component k && !(k is Transform)) FixFields(pair.Value, k.GetType(), map);
 			Transform rt = root.transform;
-			if (parent != null)
-			{
-				rt.parentT = parent; parent.children.Add(rt);
-				if (place) { rt.position = pos; rt.rotation = rot; }
-			}
-			else if (place) { rt.localPosition = pos; rt.localRotation = rot; }
+			if (place) { rt.localPosition = pos; rt.localRotation = rot; }
 			else { rt.localPosition = src.transform.position; rt.localRotation = src.transform.rotation; }
-			if (parent != null && parent.gameObject.isPrefab) EngineHost.MarkPrefab(root);
 			EngineHost.Refresh(root);
 			return (Object)map[original];
 		}

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get => objName; set => objName = value; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override bool Equals(object o) => o is Object ob ? this == ob : o == null && destroyed;
 		public override int GetHashCode() => id;
@@ -24,10 +23,8 @@ namespace UnityEngine
 
 		internal Object ShallowCopy() { Object o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, default, default);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, default, default);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
+		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, false, default, default);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, true, position, rotation);
 
 		public static void Destroy(Object obj) => Destroy(obj, 0);
 		public static void Destroy(Object obj, float t)
@@ -58,7 +55,6 @@ namespace UnityEngine
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object => (T[])FindObjectsOfType(typeof(T));
 		public static Object FindObjectOfType(System.Type type) => FindObjectsOfType(type).FirstOrDefault();
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 	}
 
 	public sealed class GameObject : Object
@@ -68,7 +64,6 @@ namespace UnityEngine
 		internal bool activeSelfFlag = true, isPrefab, keepOnLoad;
 		Transform tr;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params System.Type[] types)
 		{
 			this.name = name;
@@ -80,17 +75,14 @@ namespace UnityEngine
 		}
 		internal GameObject(GameObject source)
 		{
-			name = source.name; tag = source.tag; layer = source.layer; activeSelfFlag = source.activeSelfFlag;
+			name = source.name; activeSelfFlag = source.activeSelfFlag;
 		}
 		internal static IEnumerable<GameObject> InScene() => all.ToArray().Where(g => !g.destroyed && !g.isPrefab);
 
 		public GameObject gameObject => this;
 		public Transform transform { get => tr; internal set => tr = value; }
-		public string tag = "Untagged";
-		public int layer;
 		public bool activeSelf => activeSelfFlag;
 		public bool activeInHierarchy => activeSelfFlag && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
-		public bool CompareTag(string t) => tag == t;
 		public void SetActive(bool value)
 		{
 			if (activeSelfFlag == value) return;
@@ -101,14 +93,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(System.Type type)
 		{
-			if (type == typeof(RectTransform))
-			{
-				if (tr is RectTransform) return tr;
-				RectTransform rt = new RectTransform();
-				tr.MoveInto(rt);
-				components[0] = tr = rt;
-				return rt;
-			}
 			Component c = (Component)System.Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
@@ -119,11 +103,8 @@ namespace UnityEngine
 		public Component GetComponent(System.Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c));
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type);
-		public Component[] GetComponents(System.Type type) => components.Where(c => type.IsInstanceOfType(c)).ToArray();
 		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public Component GetComponentInChildren(System.Type type, bool includeInactive = false) =>
-			GetComponentsInChildren<Component>(includeInactive).FirstOrDefault(c => type.IsInstanceOfType(c));
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			List<T> found = new List<T>();
@@ -170,15 +151,10 @@ namespace UnityEngine
 		public GameObject gameObject { get => go; internal set => go = value; }
 		public Transform transform => go.transform;
 		public override string name { get => go.name; set => go.name = value; }
-		public string tag { get => go.tag; set => go.tag = value; }
-		public bool CompareTag(string t) => go.tag == t;
-		public Component GetComponent(System.Type type) => go.GetComponent(type);
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(string type) => go.GetComponent(type);
-		public Component[] GetComponents(System.Type type) => go.GetComponents(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-		public Component GetComponentInChildren(System.Type type, bool includeInactive = false) => go.GetComponentInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 

@@ -1,18 +1,11 @@
 // Stand-in for the engine (UnityEngine): plain physics (rigidbody integration, box colliders, raycasts, wheels, character controller).
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	[System.Flags]
+	public enum RigidbodyConstraints { None = 0, FreezeRotationZ = 64 }
 
 	[System.Flags]
-	public enum RigidbodyConstraints
-	{
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-	}
-
-	[System.Flags]
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	public enum CollisionFlags { None = 0, Below = 4 }
 
 	/// <summary>Integrates velocity from forces, gravity and drag in the physics phase; no collisions.</summary>
 	public class Rigidbody : Component
@@ -26,28 +19,13 @@ namespace UnityEngine
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: force += f / mass; break;
-				case ForceMode.Acceleration: force += f; break;
-				case ForceMode.Impulse: velocity += f / mass; break;
-				default: velocity += f; break;
-			}
-		}
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-		public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * f, mode); }
+		public void AddForce(Vector3 f) { force += f / mass; }
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		public void AddRelativeForce(Vector3 f) { AddForce(transform.rotation * f); }
 		// Plain inertia: a unit tensor scaled by mass.
-		public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
-		{
-			if (mode == ForceMode.Force) torque += t / mass;
-			else if (mode == ForceMode.Acceleration) torque += t;
-			else if (mode == ForceMode.Impulse) angularVelocity += t / mass;
-			else angularVelocity += t;
-		}
-		public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { AddTorque(transform.rotation * t, mode); }
-		public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddRelativeTorque(new Vector3(x, y, z), mode); }
+		public void AddTorque(Vector3 t) { torque += t / mass; }
+		public void AddRelativeTorque(Vector3 t) { AddTorque(transform.rotation * t); }
+		public void AddRelativeTorque(float x, float y, float z) { AddRelativeTorque(new Vector3(x, y, z)); }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
 		protected internal override void EngineFixedStep(float dt)
@@ -57,13 +35,7 @@ namespace UnityEngine
 			velocity = (velocity + acc * dt) * Mathf.Clamp01(1f - drag * dt);
 			angularVelocity = (angularVelocity + torque * dt) * Mathf.Clamp01(1f - angularDrag * dt);
 			force = torque = Vector3.zero;
-			RigidbodyConstraints c = constraints;
-			if ((c & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0;
-			if ((c & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
-			if ((c & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
-			if ((c & RigidbodyConstraints.FreezeRotationX) != 0) angularVelocity.x = 0;
-			if ((c & RigidbodyConstraints.FreezeRotationY) != 0) angularVelocity.y = 0;
-			if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) angularVelocity.z = 0;
+			if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) angularVelocity.z = 0;
 			transform.position += velocity * dt;
 			float w = angularVelocity.magnitude;
 			if (w > 0f)
@@ -126,7 +98,6 @@ namespace UnityEngine
 		Vector3 dir;
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return origin + dir * distance; }
 		public override string ToString() { return "Origin: " + origin + ", Dir: " + dir; }
 	}
 
@@ -193,8 +164,7 @@ namespace UnityEngine
 
 	public struct WheelHit
 	{
-		public Vector3 point, normal;
-		public Collider collider;
+		public Vector3 point;
 	}
 
 	/// <summary>Its settings as plain state; rpm is set by the host; the ground is found by a ray down.</summary>
@@ -218,7 +188,7 @@ namespace UnityEngine
 			RaycastHit r;
 			if (!Physics.Cast(from, transform.rotation * Vector3.down, out r, suspensionDistance + radius, body ? body.transform : transform))
 				return false;
-			hit.point = r.point; hit.normal = r.normal; hit.collider = r.collider;
+			hit.point = r.point;
 			return true;
 		}
 	}
@@ -226,7 +196,7 @@ namespace UnityEngine
 	/// <summary>Move shifts the transform; a short ray down keeps it on box colliders and sets isGrounded.</summary>
 	public class CharacterController : Collider
 	{
-		public Vector3 center, velocity;
+		public Vector3 center;
 		public float height = 2f, skinWidth = 0.08f;
 		public bool isGrounded;
 
@@ -242,7 +212,6 @@ namespace UnityEngine
 				float footY = hit.point.y + half - center.y;
 				if (p.y <= footY + skinWidth) { p.y = footY; isGrounded = true; }
 			}
-			if (Time.deltaTime > 0f) velocity = (p - transform.position) / Time.deltaTime;
 			transform.position = p;
 			return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
 		}

@@ -1,7 +1,7 @@
 // Stand-in for the engine (UnityEngine): camera, lights, renderers, meshes, materials and textures as plain state.
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+	public enum ShadowCastingMode { Off = 0, On = 1 }
 }
 
 namespace UnityEngine
@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60f;
 
-		/// <summary>The first active, enabled camera tagged or named MainCamera, else the first one in the scene.</summary>
+		/// <summary>The first active, enabled camera named MainCamera, else the first one in the scene.</summary>
 		public static Camera main
 		{
 			get
@@ -19,7 +19,7 @@ namespace UnityEngine
 				foreach (Camera c in Object.FindObjectsOfType<Camera>())
 				{
 					if (!c.isActiveAndEnabled) continue;
-					if (c.gameObject.tag == "MainCamera" || c.gameObject.name == "MainCamera") return c;
+					if (c.gameObject.name == "MainCamera") return c;
 					if (first == null) first = c;
 				}
 				return first;
@@ -38,7 +38,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+	public enum LightShadows { None = 0, Hard = 1 }
 
 	public class Light : Behaviour
 	{
@@ -54,7 +54,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Color color = Color.white;
 		public Texture mainTexture;
 		internal Renderer owner;
 	}
@@ -92,6 +91,5 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 }

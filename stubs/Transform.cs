@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { Self = 1 }
 
 	public class Transform : Component, IEnumerable
 	{
@@ -16,17 +16,7 @@ namespace UnityEngine
 
 		internal Transform() { }
 
-		// Used when a RectTransform replaces the plain Transform of an object.
-		internal void MoveInto(Transform t)
-		{
-			t.gameObject = gameObject; t.localPosition = localPosition; t.localRotation = localRotation; t.localScale = localScale;
-			t.parentT = parentT; t.children = children;
-			if (parentT != null) parentT.children[parentT.children.IndexOf(this)] = t;
-			foreach (Transform c in children) c.parentT = t;
-		}
-
 		public Transform parent { get => parentT; set => SetParent(value, true); }
-		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position, scale = lossyScale;
@@ -73,28 +63,12 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 TransformDirection(float x, float y, float z) => rotation * new Vector3(x, y, z);
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.Euler(eulers);
-			else rotation = Quaternion.Euler(eulers) * rotation;
-		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp) => rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) => localRotation = localRotation * Quaternion.Euler(eulers);
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 		public Transform Find(string n)
 		{
 			Transform t = this;
@@ -108,13 +82,5 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 	}
 
-	public class RectTransform : Transform
-	{
-		public Vector2 sizeDelta, anchorMin, anchorMax, pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchoredPosition
-		{
-			get => new Vector2(localPosition.x, localPosition.y);
-			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-		}
-	}
+	public class RectTransform : Transform { }
 }

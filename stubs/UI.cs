@@ -12,15 +12,9 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
 	}
 
-	public class Image : Graphic
-	{
-		public Sprite sprite;
-	}
+	public class Image : Graphic { }
 
-	public class RawImage : Graphic
-	{
-		public Texture texture;
-	}
+	public class RawImage : Graphic { }
 
 	public class Text : Graphic
 	{

@@ -93,6 +93,18 @@ namespace Tests
       Assert.Null(GameObject.Find("OptionsMenu"));
       Assert.Equal(1f, Time.timeScale);
 
+      // The on-screen ContinueToGame resumes once faded in, in a second pause as in the first.
+      for (int pause = 0; pause < 2; pause++)
+      {
+        WeaponsScene.PressKey(KeyCode.Escape);
+        EngineHost.Run(0.6f);
+        Assert.Equal(0f, Time.timeScale);
+        HudScene.ClickButton("ContinueToGame");
+        EngineHost.Run(0.06f);
+        Assert.False(GenericSceneConfiguration.PAUSE_MODE);
+        Assert.Equal(1f, Time.timeScale);
+      }
+
       // Without a SceneConnector a second Escape only leaves pause.
       WeaponsScene.Press("Pause");
       WeaponsScene.PressKey(KeyCode.Escape);

@@ -5,7 +5,7 @@ using RALNEVAN.OneClickAdvertising;
 namespace Example
 {
   /// <summary>
-  /// Ads (issue 4): the scene is AdversitingHandler's caller. It updates the handler once a frame
+  /// Ads: the scene is AdversitingHandler's caller. It updates the handler once a frame
   /// and, standing in for the ad network, ends each video that is showing.
   /// </summary>
   public static class AdsScene

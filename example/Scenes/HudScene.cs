@@ -13,7 +13,8 @@ namespace Example
   /// <summary>
   /// The HUD scene: build list Boot (a SceneConnector with its LoadingBG), Menu (empty) and Level (a
   /// MainHUD with every child it looks up, the weapons scene's player, a camera with the image effects,
-  /// a PostProcessHandler, an on-screen Button2D "Action" and a Button3D "BulletTime").
+  /// a PostProcessHandler, on-screen Button2Ds "Action", "ContinueToGame" and "BackToMenu", and a
+  /// Button3D "BulletTime").
   /// </summary>
   public static class HudScene
   {
@@ -60,7 +61,8 @@ namespace Example
       return go.AddComponent<SceneConnector>();
     }
 
-    // MainHUD with every child it finds by name, made before its Awake looks them up.
+    // MainHUD with every child it finds by name, made before its Awake looks them up; the OptionsMenu's
+    // on-screen ContinueToGame and BackToMenu at 0.3, 0.6 and 0.3, 0.4 of the screen.
     public static MainHUD BuildHUD()
     {
       Transform t = new GameObject("MainHUD", typeof(Canvas)).transform;
@@ -69,7 +71,15 @@ namespace Example
         Child(t, n, typeof(Image), typeof(Fadeable));
       foreach (string n in new[] { "LifeText", "BulletText", "BasicMessage", "SecondaryMessage" })
         Child(t, n, typeof(Text));
-      Child(t, "OptionsMenu", typeof(Canvas)).GetComponent<Canvas>().enabled = false;
+      Transform options = Child(t, "OptionsMenu", typeof(Canvas)).transform;
+      options.GetComponent<Canvas>().enabled = false;
+      string[] menuButtons = { "ContinueToGame", "BackToMenu" };
+      for (int i = 0; i < menuButtons.Length; i++)
+      {
+        Transform button = Child(options, menuButtons[i], typeof(Image), typeof(Button2D)).transform;
+        button.position = new Vector3(0.3f, 0.6f - 0.2f * i, 0);
+        button.localScale = new Vector3(0.2f, 0.1f, 1);
+      }
       Child(Child(t, "PlayerButtons").transform, "Action", typeof(Image), typeof(Button2D));
       Child(t, "CarButtons");
       Child(t, "AirButtons");
@@ -119,6 +129,13 @@ namespace Example
     public static void Click(float x, float y, float seconds)
     {
       Input.mousePosition = new Vector3(x, y, 0); Input.SetMouseButton(0, true); EngineHost.Run(seconds); Input.SetMouseButton(0, false);
+    }
+
+    // A short click on the middle of the on-screen button of that name.
+    public static void ClickButton(string name)
+    {
+      Vector3 p = GameObject.Find(name).transform.position;
+      Click(p.x * Screen.width, p.y * Screen.height, 0.1f);
     }
 
     public static T Find<T>(string name) where T : Component { return BasicFunctions.GetTransformInChildsByName(Current.hud.transform, name).GetComponent<T>(); }
@@ -186,6 +203,13 @@ namespace Example
       string paused = State();
       Press("ContinueToGame"); EngineHost.Step();
       Say("   Pause -> " + paused + "; ContinueToGame -> " + State());
+      for (int i = 1; i <= 2; i++)
+      {
+        PressKey(KeyCode.Escape); EngineHost.Run(0.6f);
+        paused = State();
+        ClickButton("ContinueToGame"); EngineHost.Run(0.06f);
+        Say("   Escape -> " + paused + "; on-screen ContinueToGame (pause " + i + ") -> " + State());
+      }
       PressKey(KeyCode.Escape); PressKey(KeyCode.Escape);
       Say("   Escape, Escape -> " + State());
       PressKey(KeyCode.R);
@@ -233,6 +257,9 @@ namespace Example
       Say("   GoToLevelByIndex(2) -> " + State());
       PressKey(KeyCode.Escape); PressKey(KeyCode.Escape); EngineHost.Run(1.2f);
       Say("   Escape, Escape -> " + State());
+      c.GoToLevelByIndex(2); EngineHost.Run(1.2f);
+      PressKey(KeyCode.Escape); EngineHost.Run(0.6f); ClickButton("BackToMenu"); EngineHost.Run(1.2f);
+      Say("   GoToLevelByIndex(2), Escape, on-screen BackToMenu -> " + State());
       c.GoToLevelByIndex(2); EngineHost.Run(1.2f);
       c.GoToActualLevel(); EngineHost.Run(1.2f);
       Say("   GoToLevelByIndex(2), GoToActualLevel ->" + L());

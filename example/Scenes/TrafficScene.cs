@@ -8,7 +8,7 @@ using RALNEVAN.Generic;
 namespace Example
 {
   /// <summary>
-  /// Traffic (issue 3): two paths, a shared vehicle prefab, route choice, a moved point and the path pivot.
+  /// Traffic: two paths, a shared vehicle prefab, route choice, a moved point and the path pivot.
   /// </summary>
   public static class TrafficScene
   {

@@ -129,8 +129,9 @@ namespace RALNEVAN.OneClickWeaponCreator
                 }
                 
             }
-            // The cooldown counts down every frame and is clamped at zero.
-            counterBetweenPressions -= Time.deltaTime;
+            // The cooldown counts down every frame on unscaled time, so it also runs out while the
+            // game is paused, and is clamped at zero.
+            counterBetweenPressions -= Time.unscaledDeltaTime;
             if (counterBetweenPressions <= 0)
             {
                 counterBetweenPressions = 0;

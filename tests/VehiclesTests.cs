@@ -6,6 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Example.HelicopterScene;
 using static Example.MotorbikeScene;
+using static Example.HudScene;
 
 namespace Tests
 {
@@ -182,6 +183,26 @@ namespace Tests
       Input.SetButton("Right", true);
       Ride(b, 0.02f);
       Assert.Equal(30 / (b.controller.Speed / 30), FrontWheel(b).steerAngle, 1);
+    }
+
+    [Fact]
+    public void Motorbike_JoystickFollowsItsOwnFingerWhileAnotherHoldsTheOnScreenAccel()
+    {
+      Bike b = BikeWithBoxAt(10000);
+      Touch onAccel = OnScreenControls("Accel");
+      Touch onJoystick = new Touch { fingerId = 1, position = new Vector2(300, 200) };
+      Ride(b, 0.6f);
+      // The joystick finger listed after the Accel finger, then before it.
+      foreach (Touch[] both in new[] { new[] { onAccel, onJoystick }, new[] { onJoystick, onAccel } })
+      {
+        Touches(both);
+        Ride(b, 0.1f);
+        Assert.Equal(30, FrontWheel(b).steerAngle, 3);
+        Touches(onAccel);
+        Ride(b, 0.1f);
+        Assert.Equal(0, FrontWheel(b).steerAngle);
+        Assert.True(RALNEVANCrossPlatformInputManager.GetButton("Accel"));
+      }
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using RALNEVAN.Generic;
 using RALNEVAN.OneClickAirVehicleCreator;
+using RALNEVAN.SpecialInput;
 using UnityEngine;
 
 namespace Example
@@ -134,6 +135,17 @@ namespace Example
 
       System.Console.WriteLine("Let go: levels out:");
       Fly(heli, 3, 1);
+
+      System.Console.WriteLine("Touch screen: one finger holds the on-screen AirAccel, a second pushes the joystick right 2 s, then lifts:");
+      Touch onAirAccel = HudScene.OnScreenControls("AirAccel");
+      Fly(heli, 0.6f);
+      HudScene.Touches(onAirAccel, new Touch { fingerId = 1, position = new Vector2(300, 200) });
+      Fly(heli, 2, 0.5f);
+      HudScene.Touches(onAirAccel);
+      Fly(heli, 0.1f);
+      System.Console.WriteLine("  joystick finger lifted: joystick {0}, AirAccel held {1}", RALNEVANNewJoystick.Singleton.JoystickInput,
+        RALNEVANCrossPlatformInputManager.GetButton("AirAccel"));
+      HudScene.Touches();
 
       System.Console.WriteLine("S held: engine force falls to 0 (never below) and it comes down:");
       Input.SetKey(KeyCode.S, true);

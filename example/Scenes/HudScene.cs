@@ -138,6 +138,28 @@ namespace Example
       Click(p.x * Screen.width, p.y * Screen.height, 0.1f);
     }
 
+    /// <summary>
+    /// An on-screen button of that name (a Button2D at 0.85, 0.2 of the screen, a tenth of it wide and
+    /// high) and the joystick at pixel 200, 200. Returns a finger (fingerId 0) on the button.
+    /// </summary>
+    public static Touch OnScreenControls(string button)
+    {
+      Transform t = new GameObject(button, typeof(Button2D)).transform;
+      t.position = new Vector3(0.85f, 0.2f, 0);
+      t.localScale = new Vector3(0.1f, 0.1f, 1);
+      new GameObject("Joystick", typeof(RALNEVANNewJoystick)).transform.position = new Vector3(200, 200, 0);
+      return new Touch { fingerId = 0, position = new Vector2(0.85f * Screen.width, 0.2f * Screen.height) };
+    }
+
+    // The fingers on the screen; as on a touch screen, the mouse is held at the first while any is down.
+    public static void Touches(params Touch[] touches)
+    {
+      Input.SetTouches(touches);
+      Input.SetMouseButton(0, touches.Length > 0);
+      if (touches.Length > 0)
+        Input.mousePosition = new Vector3(touches[0].position.x, touches[0].position.y, 0);
+    }
+
     public static T Find<T>(string name) where T : Component { return BasicFunctions.GetTransformInChildsByName(Current.hud.transform, name).GetComponent<T>(); }
 
     public static string EffectsOn(Camera c)
@@ -235,6 +257,20 @@ namespace Example
       Click(Screen.width / 2f, Screen.height / 2f, 0.1f); EngineHost.Run(0.06f);
       Say("   Button3D BulletTime released over -> bullet time " + l.player.GetBulletTimeEnabled() + ", timeScale " + Time.timeScale);
       Click(Screen.width / 2f, Screen.height / 2f, 0.1f); EngineHost.Run(0.06f);
+      new GameObject("Joystick", typeof(RALNEVANNewJoystick)).transform.position = new Vector3(200, 200, 0);
+      Touch onAction = new Touch { fingerId = 0, position = new Vector2(0.9f * Screen.width, 0.2f * Screen.height) };
+      float z = l.player.transform.position.z;
+      before = l.player.GetActualWeaponActualBullets() + " -> ";
+      Touches(onAction, new Touch { fingerId = 1, position = new Vector2(200, 300) });
+      EngineHost.Run(0.5f);
+      Say("   a finger on Action, another pushes the joystick up 0.5 s -> GetButton Action " + RALNEVANCrossPlatformInputManager.GetButton("Action")
+        + ", bullets " + before + l.player.GetActualWeaponActualBullets() + ", forward " + (l.player.transform.position.z - z).ToString("0.00"));
+      z = l.player.transform.position.z;
+      Touches(onAction);
+      EngineHost.Run(0.5f);
+      Say("   joystick finger lifted -> joystick " + RALNEVANNewJoystick.Singleton.JoystickInput + ", GetButton Action "
+        + RALNEVANCrossPlatformInputManager.GetButton("Action") + ", forward " + (l.player.transform.position.z - z).ToString("0.00"));
+      Touches(); EngineHost.Run(0.06f);
 
       l.cartoon.SetFading(0.3f);
       l.cartoon.RestartScaleAnimation();

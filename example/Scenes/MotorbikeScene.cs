@@ -1,5 +1,7 @@
 using RALNEVAN.OneClickMotorbikeCreator;
+using RALNEVAN.SpecialInput;
 using UnityEngine;
+using static Example.HudScene;
 
 namespace Example
 {
@@ -245,6 +247,29 @@ namespace Example
       Hold("Accel", true);
       Ride(b, 3, 0.5f);
       Say(string.Format("  stopped at the box: CrashState={0} rider on MainBody={1}", b.controller.CrashState, rider.parent == b.controller.MainBody));
+      Hold("Accel", false);
+
+      Say("Touch screen: one finger on the on-screen Accel, a second on the joystick pushes right, then lifts:");
+      Touch onAccel = OnScreenControls("Accel");
+      Touch onJoystick = new Touch { fingerId = 1, position = new Vector2(300, 200) };
+      Ride(b, 0.6f);
+      Touches(onAccel, onJoystick);
+      Ride(b, 0.3f);
+      Say(string.Format("  both down: Accel={0} joystick={1} steer={2:0}", RALNEVANCrossPlatformInputManager.GetButton("Accel"),
+        RALNEVANNewJoystick.Singleton.JoystickInput, FrontWheel(b).steerAngle));
+      Touches(onAccel);
+      Ride(b, 0.3f);
+      Say(string.Format("  joystick finger lifted: Accel={0} joystick={1} steer={2:0}", RALNEVANCrossPlatformInputManager.GetButton("Accel"),
+        RALNEVANNewJoystick.Singleton.JoystickInput, FrontWheel(b).steerAngle));
+      Touches(onJoystick);
+      Ride(b, 0.1f);
+      Touches(onJoystick, onAccel);
+      Ride(b, 0.3f);
+      Touches(onAccel);
+      Ride(b, 0.1f);
+      Say(string.Format("  joystick finger first, then Accel, then the joystick finger lifted: Accel={0} joystick={1} steer={2:0}",
+        RALNEVANCrossPlatformInputManager.GetButton("Accel"), RALNEVANNewJoystick.Singleton.JoystickInput, FrontWheel(b).steerAngle));
+      Touches();
     }
   }
 }

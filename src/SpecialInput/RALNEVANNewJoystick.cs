@@ -4,7 +4,8 @@ namespace RALNEVAN.SpecialInput
 {
   /// <summary>
   /// On-screen joystick: a pointer pressed within radius pixels of its centre drags it, giving
-  /// JoystickInput (each axis -1..1) until it is let go.
+  /// JoystickInput (each axis -1..1) until it is let go. A touch is followed by its fingerId, so
+  /// other fingers elsewhere do not move it; the mouse counts only when there are no touches.
   /// </summary>
   public class RALNEVANNewJoystick : MonoBehaviour
   {
@@ -12,8 +13,11 @@ namespace RALNEVAN.SpecialInput
 
     public float radius = 100.0f;
 
+    const int MOUSE = -1;
+
     Vector2 joystickInput = Vector2.zero;
     bool held;
+    int heldFinger = MOUSE;
 
     public Vector2 JoystickInput
     {
@@ -30,14 +34,27 @@ namespace RALNEVAN.SpecialInput
 
     void Update()
     {
-      bool pointerDown = Input.touchCount > 0 || Input.GetMouseButton(0);
-      Vector2 pointer = Input.touchCount > 0 ? Input.GetTouch(0).position : (Vector2)Input.mousePosition;
-      Vector2 offset = (pointer - (Vector2)transform.position) / radius;
-
-      if (!pointerDown)
-        held = false;
-      else if (!held && offset.magnitude <= 1.0f)
-        held = true;
+      bool found = false;
+      Vector2 offset = Vector2.zero;
+      if (Input.touchCount > 0)
+      {
+        for (int k = 0; k < Input.touchCount && !found; k++)
+        {
+          Touch touch = Input.GetTouch(k);
+          offset = (touch.position - (Vector2)transform.position) / radius;
+          found = held ? touch.fingerId == heldFinger : offset.magnitude <= 1.0f;
+          if (found)
+            heldFinger = touch.fingerId;
+        }
+      }
+      else if (Input.GetMouseButton(0))
+      {
+        offset = ((Vector2)Input.mousePosition - (Vector2)transform.position) / radius;
+        found = held ? heldFinger == MOUSE : offset.magnitude <= 1.0f;
+        if (found)
+          heldFinger = MOUSE;
+      }
+      held = found;
 
       if (held)
         joystickInput = new Vector2(Mathf.Clamp(offset.x, -1.0f, 1.0f), Mathf.Clamp(offset.y, -1.0f, 1.0f));

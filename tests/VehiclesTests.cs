@@ -30,13 +30,6 @@ namespace Tests
         Input.SetKey(key, held);
     }
 
-    static void Joystick()
-    {
-      GameObject stick = new GameObject("Joystick");
-      stick.transform.position = new Vector3(200, 200, 0);
-      stick.AddComponent<RALNEVANNewJoystick>();
-    }
-
     [Fact]
     public void Helicopter_EngineLiftsItAndArrowsFlyItOnlyOffTheGround()
     {
@@ -109,7 +102,7 @@ namespace Tests
     public void Helicopter_JoystickHeldOnItTurnsItInTheAir()
     {
       HelicopterController heli = Heli();
-      Joystick();
+      OnScreenJoystick();
       heli.mainRigidBody.position = new Vector3(0, 10, 0);
       heli.EngineForce = 13;
       Input.mousePosition = new Vector3(900, 200, 0);
@@ -172,7 +165,7 @@ namespace Tests
       Assert.Equal(30, FrontWheel(b).steerAngle, 3);
       Input.SetButton("Right", false);
 
-      Joystick();
+      OnScreenJoystick();
       Input.mousePosition = new Vector3(150, 210, 0);
       Input.SetMouseButton(0, true);
       Ride(b, 0.1f);

@@ -147,8 +147,14 @@ namespace Example
       Transform t = new GameObject(button, typeof(Button2D)).transform;
       t.position = new Vector3(0.85f, 0.2f, 0);
       t.localScale = new Vector3(0.1f, 0.1f, 1);
-      new GameObject("Joystick", typeof(RALNEVANNewJoystick)).transform.position = new Vector3(200, 200, 0);
+      OnScreenJoystick();
       return new Touch { fingerId = 0, position = new Vector2(0.85f * Screen.width, 0.2f * Screen.height) };
+    }
+
+    // The on-screen joystick, at pixel 200, 200.
+    public static void OnScreenJoystick()
+    {
+      new GameObject("Joystick", typeof(RALNEVANNewJoystick)).transform.position = new Vector3(200, 200, 0);
     }
 
     // The fingers on the screen; as on a touch screen, the mouse is held at the first while any is down.
@@ -257,7 +263,7 @@ namespace Example
       Click(Screen.width / 2f, Screen.height / 2f, 0.1f); EngineHost.Run(0.06f);
       Say("   Button3D BulletTime released over -> bullet time " + l.player.GetBulletTimeEnabled() + ", timeScale " + Time.timeScale);
       Click(Screen.width / 2f, Screen.height / 2f, 0.1f); EngineHost.Run(0.06f);
-      new GameObject("Joystick", typeof(RALNEVANNewJoystick)).transform.position = new Vector3(200, 200, 0);
+      OnScreenJoystick();
       Touch onAction = new Touch { fingerId = 0, position = new Vector2(0.9f * Screen.width, 0.2f * Screen.height) };
       float z = l.player.transform.position.z;
       before = l.player.GetActualWeaponActualBullets() + " -> ";

@@ -117,7 +117,7 @@ namespace Tests
     }
 
     [Fact]
-    public void Pivot_MovesToTheCentroidKeepingPointPositions_AndDestroyingAPathClearsThePools()
+    public void Pivot_MovesToTheCentroidKeepingPointPositions_AndDestroyingTheLastPathClearsThePools()
     {
       EngineHost.Reset();
       TrafficScene.Traffic t = TrafficScene.Build();
@@ -129,8 +129,9 @@ namespace Tests
       Assert.Equal(a0, t.points["A0"].transform.position);
 
       Object.Destroy(t.sideRoad.gameObject);
+      Assert.Equal(2, TrafficScene.Pools().Count);
+      Object.Destroy(t.mainRoad.gameObject);
       Assert.Empty(TrafficScene.Pools());
-      Assert.Null(t.mainRoad.GetFreeGenericTrafficVehiclePool(false));
     }
 
     [Fact]

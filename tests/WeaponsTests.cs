@@ -200,6 +200,9 @@ namespace Tests
 
       p.Resurrect("test");
       Assert.Equal(100, p.GetLife());
+      EngineHost.Run(0.25f);
+      Assert.InRange(camera.localPosition.y, 0.6f - 1.61f, 0.5f);
+      Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(0, camera.localEulerAngles.z)), 10, 70);
       EngineHost.Run(1.0f);
       Assert.Equal(0.6f, camera.localPosition.y, 3);
       WeaponsScene.Press("Action");
@@ -291,6 +294,10 @@ namespace Tests
       Assert.InRange(Vector3.Distance(e.transform.position, e.actualAITarget.position), 5, 6);
       Assert.True(e.weaponList[0].ActualBullets < 12);
       Assert.Same(e.transform, w.partner.actualAITarget);
+      Object.Destroy(w.player2.gameObject);
+      EngineHost.Step();
+      Assert.Same(e.transform, w.partner.actualAITarget);
+      Assert.Same(w.player, MainCharacter.Singleton);
 
       w.player.GoToDeadState("test");
       EngineHost.Step();

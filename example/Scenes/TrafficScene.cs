@@ -181,6 +181,8 @@ namespace Example
 
       Object.Destroy(t.sideRoad.gameObject);
       Print("  SideRoad destroyed: pools " + Pools().Count);
+      Object.Destroy(t.mainRoad.gameObject);
+      Print("  MainRoad destroyed too: pools " + Pools().Count);
 
       EngineHost.Reset();
       Build(false);

@@ -336,8 +336,10 @@ namespace Example
       Say("dead " + p.GetDeadState() + ": camera y " + camera.transform.localPosition.y.ToString("0.00") + ", roll " + Mathf.DeltaAngle(0, camera.transform.localEulerAngles.z).ToString("0")
         + ", weapon y " + mesh.localPosition.y.ToString("0.0") + ", shots while dead " + (ammo - p.GetActualWeaponActualBullets()));
       p.Resurrect("scene");
-      EngineHost.Run(1.0f);
-      string alive = "Resurrect: life " + p.GetLife() + ", camera y " + camera.transform.localPosition.y.ToString("0.00");
+      EngineHost.Run(0.25f);
+      string rising = ", 0.25 s in: camera y " + camera.transform.localPosition.y.ToString("0.00") + ", roll " + Mathf.DeltaAngle(0, camera.transform.localEulerAngles.z).ToString("0");
+      EngineHost.Run(0.75f);
+      string alive = "Resurrect: life " + p.GetLife() + rising + ", 1 s in: camera y " + camera.transform.localPosition.y.ToString("0.00");
       p.SetLife(30);
       p.AddLife(100);
       Say(alive + "; AddLife(100) from 30: life " + p.GetLife());
@@ -394,6 +396,9 @@ namespace Example
       Hold("Action", 0.5f);
       PressKey(KeyCode.C);
       Say("C: Player active " + p.gameObject.activeSelf + " with " + WeaponName(p) + " " + p.GetActualWeaponActualBullets() + ", life " + p.GetLife());
+      Object.Destroy(w.player2.gameObject);
+      EngineHost.Step();
+      Say("Player2 destroyed: characters left " + MainCharacter.MainCharacterList.Count + ", Singleton " + MainCharacter.Singleton.name);
 
       EngineHost.Reset();
       w = Build(true);

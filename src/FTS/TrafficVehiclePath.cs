@@ -60,8 +60,7 @@ namespace RALNEVAN.FTS
 
     private void Start()
     {
-      // Static, so it counts every path started in the scene and is reset to zero when any path is
-      // destroyed.
+      // Static, so it counts every path started in the scene; each destroyed path takes one off.
       PATH_INDEX++;
 
       if (TrafficVehiclePrefabList.Count <= 0)
@@ -175,11 +174,15 @@ namespace RALNEVAN.FTS
 
     private void OnDestroy()
     {
-      // Destroying any one path clears the shared pools for every path still alive.
-      PATH_INDEX = 0;
+      // The shared pools are cleared only when the last path is destroyed.
+      PATH_INDEX--;
       
       //something like clear the pool static value
-      GenericTrafficVehiclePoolList.Clear(); 
+      if (PATH_INDEX <= 0)
+      {
+        PATH_INDEX = 0;
+        GenericTrafficVehiclePoolList.Clear(); 
+      }
     }
 
     /// <summary>

@@ -240,7 +240,7 @@ file.Close();
 }
 catch(System.Exception e)
 {
-Debug.Log("Warning: reading savegame is impossible, "+e);
+Debug.Log("Warning: writing savegame is impossible, "+e);
 }
 }
 
@@ -290,7 +290,7 @@ string ReadParameter(StreamReader reader, string def)
 {
 try
 {
-return reader.ReadLine();
+return reader.ReadLine() ?? def;
 }
 catch(System.Exception e)
 {
@@ -303,8 +303,9 @@ int ReadParameter(StreamReader reader, int def)
 try
 {
 int res = 0;
-// A missing or non-numeric line leaves res at 0, so def is returned only if reading throws.
-int.TryParse(reader.ReadLine(),out res);
+// A missing or non-numeric line gives def.
+if(!int.TryParse(reader.ReadLine(),out res))
+return def;
 return res;
 }
 catch(System.Exception e)

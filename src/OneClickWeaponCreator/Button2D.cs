@@ -53,7 +53,8 @@ namespace RALNEVAN.OneClickWeaponCreator
                 //Option of PC
                 mousePosition2D = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
                 // The mouse position is always checked. On touch screens Unity also reports
-                // touches as a mouse, so one tap may count twice.
+                // touches as a mouse, so one tap may be listed twice; the first point that hits ends
+                // the loop, so it fires once.
                 totalTouchList.Add(new Vector2(mousePosition2D.x, mousePosition2D.y));
                 //Option of Touch Screen
                 for (int k = 0; k < Input.touchCount; k++)
@@ -61,7 +62,7 @@ namespace RALNEVAN.OneClickWeaponCreator
                     totalTouchList.Add(new Vector2(Input.GetTouch(k).position.x, Input.GetTouch(k).position.y));
                 }
 
-                for (int k = 0; k < totalTouchList.Count; k++)
+                for (int k = 0; k < totalTouchList.Count && !detected; k++)
                 {
                     mouseInScreenPosition = totalTouchList[k];
                     mouseIsOver = true;
@@ -119,8 +120,6 @@ namespace RALNEVAN.OneClickWeaponCreator
                         Debug.Log("detected: " + detected);
                     }
 
-                    // detected is not reset between points, so once any point hits, every later
-                    // point in the list fires the press again.
                     if (detected)
                     {
                         DoWhenDetected();

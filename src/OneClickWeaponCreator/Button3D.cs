@@ -17,8 +17,8 @@ namespace RALNEVAN.OneClickWeaponCreator
         }
 
         /// <summary>
-        /// Fires when the mouse button is released over a collider with a Button3D. The match is by
-        /// GameObject name, so objects with the same name all respond.
+        /// Fires when the mouse button is released over this button's collider; other buttons, even
+        /// with the same name, do not respond.
         /// </summary>
         void ThrowRayAndTestPressedButtons()
         {
@@ -42,7 +42,7 @@ namespace RALNEVAN.OneClickWeaponCreator
                     RaycastHit hit = new RaycastHit();
                     if (Physics.Raycast(r, out hit))
                     {							
-                        if ((hit.collider.GetComponent<Button3D>()) && gameObject.name == hit.collider.transform.gameObject.name)
+                        if ((hit.collider.GetComponent<Button3D>()) && gameObject == hit.collider.transform.gameObject)
                         {
                             DoWhenDetected();
                             DoPression();

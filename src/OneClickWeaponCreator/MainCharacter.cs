@@ -368,7 +368,7 @@ public class MainCharacter : GenericMainCharacter {
 			PlayerContainer.transform.localPosition = PlayerContainerBasePosition+(tremorMultiplier*cameraTremorSpline.GetActualPoint());
 		}
 		
-		if (GetDeadState() == true) {
+		if (GetDeadState() == true || GetCameraInZeroPosition() == false) {
 			FirstPersonCamera.transform.localPosition = cameraBasePosition+new Vector3(0,cameraYOffset,0);
 			FirstPersonCamera.transform.localRotation = Quaternion.identity;
 			FirstPersonCamera.transform.Rotate(new Vector3(0,0,cameraRotationSign*cameraRotation),Space.Self);
@@ -1641,12 +1641,11 @@ public class MainCharacter : GenericMainCharacter {
 	}
 
 	/// <summary>
-	/// Destroying any one character clears the shared list for every character and nulls the
-	/// singleton, even if another character holds it.
+	/// A destroyed character leaves the shared list, and the singleton only if it holds it.
 	/// </summary>
 	void OnDestroy() {
-		Singleton = null;
-		MainCharacterList.Clear();
+		if (Singleton == this) {Singleton = null;}
+		MainCharacterList.Remove(this);
 	}
 	
 	bool needsToBeLoaded = true;

@@ -13,9 +13,9 @@ namespace RALNEVAN.OneClickWeaponCreator
         /// </summary>
         public static MainCharacter GetParentMainCharacter(Transform t)
         {
-            for (Transform p = ((Component)t).transform; p != null; p = p.parent)
+            for (Transform p = t.transform; p != null; p = p.parent)
             {
-                MainCharacter gp = ((Component)p).gameObject.GetComponent<MainCharacter>();
+                MainCharacter gp = p.gameObject.GetComponent<MainCharacter>();
                 if (gp)
                 {
                     return gp;
@@ -29,9 +29,9 @@ namespace RALNEVAN.OneClickWeaponCreator
         /// </summary>
         public static GenericEnemyBase GetParentGenericEnemyBase(Transform t)
         {
-            for (Transform p = ((Component)t).transform; p != null; p = p.parent)
+            for (Transform p = t.transform; p != null; p = p.parent)
             {
-                GenericEnemyBase gp = ((Component)p).gameObject.GetComponent<GenericEnemyBase>();
+                GenericEnemyBase gp = p.gameObject.GetComponent<GenericEnemyBase>();
                 if (gp)
                 {
                     return gp;

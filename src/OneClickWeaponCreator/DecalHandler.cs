@@ -29,7 +29,7 @@ namespace RALNEVAN.OneClickWeaponCreator
 			if (decalPrefab)
 			{
 				// Lifted a little off the surface, facing out of it.
-				GameObject decal = Instantiate(decalPrefab, hit.point + 0.01f * hit.normal, Quaternion.LookRotation(-hit.normal)) as GameObject;
+				GameObject decal = Instantiate(decalPrefab, hit.point + 0.01f * hit.normal, Quaternion.LookRotation(-hit.normal));
 				decal.transform.parent = decalContainer.transform;
 				decals.Enqueue(decal);
 				if (decals.Count > MAX_DECALS)

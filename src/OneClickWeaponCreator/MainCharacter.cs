@@ -1248,7 +1248,7 @@ public class MainCharacter : GenericMainCharacter {
 		Transform bazookaContainer = RALNEVAN.Basics.BasicFunctions.GetTransformInChildsByName(this.transform,"BazookaType_Container");
 		
 		for (int i=0; i < weaponPrefabList.Count; ++i) {
-			GenericWeapon newWeapon = Instantiate(weaponPrefabList[i]) as GenericWeapon;
+			GenericWeapon newWeapon = Instantiate(weaponPrefabList[i]);
 			// Keeps the prefab's name rather than the instantiated copy's name.
 			newWeapon.name = weaponPrefabList[i].name;
 			switch(newWeapon.weaponType) {

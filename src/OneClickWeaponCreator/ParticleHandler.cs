@@ -38,7 +38,7 @@ public class ParticleHandler : MonoBehaviour{
 			// Sparks are scattered up to 0.15 units on each axis around the hit point.
 			Vector3 offset = new Vector3( 0.15f * Random.Range(-1f,1f), 0.15f * Random.Range(-1f,1f), 0.15f * Random.Range(-1f,1f) );
 			// The particle's up axis is turned to the surface normal.
-			GameObject particleCloned = Instantiate( sparkParticle, hitPoint + offset, Quaternion.FromToRotation( Vector3.up, hitNormal ) ) as GameObject;
+			GameObject particleCloned = Instantiate( sparkParticle, hitPoint + offset, Quaternion.FromToRotation( Vector3.up, hitNormal ) );
 			particleCloned.transform.parent = particleContainer.transform;
 			// Each particle is destroyed after half a second, so the container does not grow
 			// without bound.
@@ -48,7 +48,7 @@ public class ParticleHandler : MonoBehaviour{
 	
 	public void NewBlood(Vector3 hitPoint, Vector3 hitNormal){
 		if( bloodParticle ){
-			GameObject particleCloned = Instantiate( bloodParticle, hitPoint, Quaternion.FromToRotation( Vector3.up, hitNormal ) ) as GameObject;
+			GameObject particleCloned = Instantiate( bloodParticle, hitPoint, Quaternion.FromToRotation( Vector3.up, hitNormal ) );
 			particleCloned.transform.parent = particleContainer.transform;
 			Destroy(particleCloned, 0.5f);
 		}

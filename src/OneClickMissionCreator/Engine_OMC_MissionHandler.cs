@@ -30,7 +30,7 @@ Singleton = this;
 SavegamesHandler.LoadIfNotExists();
 MissionDiskSaver.LoadIfNotExists();
 // Sorted by index so the lowest pending mission is the one offered first.
-missionList = (UnityEngine.Object.FindObjectsOfType(typeof(GenericMission)) as GenericMission[]).ToList().OrderBy(x => x.index).ToList();
+missionList = (UnityEngine.Object.FindObjectsOfType(typeof(GenericMission)) as GenericMission[]).OrderBy(x => x.index).ToList();
 }
 
 public void IncreasePlayerMoney(int t)

@@ -309,7 +309,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 					{
 						// Torque is smoothed: 90% of last frame's value is kept and the new torque
 						// is added on top.
-						w.collider.motorTorque = (w.collider.motorTorque * 0.9f) + (actualTorque * 1);
+						w.collider.motorTorque = (w.collider.motorTorque * 0.9f) + actualTorque;
 					}
 				}
 				// Steering narrows with speed. s stays 1 up to speed 30, then grows, so at speed
@@ -516,7 +516,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 				else
 				{
 					// When coasting with no throttle, a light 1000 brake torque holds the bike.
-					w.collider.brakeTorque = w.collider.brakeTorque = (actualAcceleration == 0) ? 1000 : 0;
+					w.collider.brakeTorque = (actualAcceleration == 0) ? 1000 : 0;
 					slip = Mathf.Lerp(slip, 1, 0.02f);
 					wheelieRotation = w.rotation;
 				}

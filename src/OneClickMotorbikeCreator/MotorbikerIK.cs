@@ -39,8 +39,8 @@ private void Awake()
 actualMotorbikeController = myBike.GetComponent<MotorbikeController>();
 animator = player.GetComponent<Animator>();
 // Rest pose is copied here so it can be restored after the rider has been detached in a crash.
-myPosition = new Vector3(player.localPosition.x, player.localPosition.y, player.localPosition.z);
-myRotation = new Quaternion(player.localRotation.x, player.localRotation.y, player.localRotation.z, player.localRotation.w);
+myPosition = player.localPosition;
+myRotation = player.localRotation;
 BasicFunctions.ActivateChildsRigidBody(this.transform);
 bikeRigidbody = myBike.GetComponent<Rigidbody>();
 }

@@ -55,11 +55,11 @@ namespace RALNEVAN.OneClickWeaponCreator
                 // The mouse position is always checked. On touch screens Unity also reports
                 // touches as a mouse, so one tap may be listed twice; the first point that hits ends
                 // the loop, so it fires once.
-                totalTouchList.Add(new Vector2(mousePosition2D.x, mousePosition2D.y));
+                totalTouchList.Add(mousePosition2D);
                 //Option of Touch Screen
                 for (int k = 0; k < Input.touchCount; k++)
                 {
-                    totalTouchList.Add(new Vector2(Input.GetTouch(k).position.x, Input.GetTouch(k).position.y));
+                    totalTouchList.Add(Input.GetTouch(k).position);
                 }
 
                 for (int k = 0; k < totalTouchList.Count && !detected; k++)

@@ -169,19 +169,19 @@ namespace RALNEVAN.OneClickAirVehicleCreator
       CatchNewJoystickActions();
 
       //Player actions
-      float alchToUp = 0.0f;
-      float alchToSide = 0.0f; 
+      float stepToUp = 0.0f;
+      float stepToSide = 0.0f; 
 
       // With no input, movement drifts back toward zero by one physics step per frame.
       if (actualMovement.y > 0)
-        alchToUp = -Time.fixedDeltaTime;
+        stepToUp = -Time.fixedDeltaTime;
       else if (actualMovement.y < 0)
-        alchToUp = Time.fixedDeltaTime;
+        stepToUp = Time.fixedDeltaTime;
 
       if (actualMovement.x > 0)
-        alchToSide = -Time.fixedDeltaTime;
+        stepToSide = -Time.fixedDeltaTime;
       else if (actualMovement.x < 0)
-        alchToSide = Time.fixedDeltaTime;
+        stepToSide = Time.fixedDeltaTime;
 
       // Changes per rendered frame, so the rate depends on frame rate; engine force has no upper
       // limit.
@@ -199,16 +199,16 @@ namespace RALNEVAN.OneClickAirVehicleCreator
       // Directional input is ignored on the ground; with no ground detector the helicopter always
       // counts as grounded.
       if (upWardButton && !IsOnGround)
-        alchToUp = Time.fixedDeltaTime;
+        stepToUp = Time.fixedDeltaTime;
 
       if (downWardButton && !IsOnGround)
-        alchToUp = -Time.fixedDeltaTime;
+        stepToUp = -Time.fixedDeltaTime;
 
       if (toLeftButton && !IsOnGround)
-        alchToSide = -Time.fixedDeltaTime;
+        stepToSide = -Time.fixedDeltaTime;
 
       if (toRightButton && !IsOnGround)
-        alchToSide = Time.fixedDeltaTime;
+        stepToSide = Time.fixedDeltaTime;
 
       // Nothing in this class sets the turn flags, so these torques only apply if they are set
       // elsewhere.
@@ -218,10 +218,10 @@ namespace RALNEVAN.OneClickAirVehicleCreator
       if (toTurnRight && !IsOnGround)
         mainRigidBody.AddRelativeTorque(0, -(turnForcePercent - Mathf.Abs(actualMovement.y)) * mainRigidBody.mass, 0);
 
-      actualMovement.x = actualMovement.x + alchToSide;
+      actualMovement.x = actualMovement.x + stepToSide;
       actualMovement.x = Mathf.Clamp(actualMovement.x, -1.0f, 1.0f);
 
-      actualMovement.y = actualMovement.y + alchToUp;
+      actualMovement.y = actualMovement.y + stepToUp;
       actualMovement.y = Mathf.Clamp(actualMovement.y, -1.0f, 1.0f);
 
       //Apply force to rotors

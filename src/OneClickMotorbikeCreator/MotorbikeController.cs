@@ -12,8 +12,8 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 	public class MotorbikeController : GenericVehicleController
 	{
 		Quaternion SteerRotation = Quaternion.identity;
-		Quaternion rotationDeltaA = Quaternion.identity;
-		Quaternion rotationDeltaB = Quaternion.identity;
+		Quaternion mainBodyRotation = Quaternion.identity;
+		Quaternion rollCorrection = Quaternion.identity;
 
 		public float wheelRadius = 0.3f;
 		public float wheelWeight = 1000;
@@ -76,7 +76,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 
 		bool accelerateButton;
 		bool brakeButton;
-		bool toleftButton;
+		bool toLeftButton;
 		bool toRightButton;
 		float actualTorque;
 		float rpm;
@@ -89,8 +89,8 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 		public AudioSource turboSound;
 		public AudioSource gearChangeSound;
 
-		float steerA;
-		float steerB;
+		float steerInput;
+		float steerBarAngle;
 
 		public bool crashingAllowed;
 
@@ -129,7 +129,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 		{
 			get
 			{
-				return steerA;
+				return steerInput;
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 			{
 				if (RALNEVAN.SpecialInput.RALNEVANNewJoystick.Singleton.JoystickInput.x < 0)
 				{
-					toleftButton = true;
+					toLeftButton = true;
 				}
 				if (RALNEVAN.SpecialInput.RALNEVANNewJoystick.Singleton.JoystickInput.x > 0)
 				{
@@ -174,7 +174,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 			brake = false;
 			accelerateButton = false;
 			brakeButton = false;
-			toleftButton = false;
+			toLeftButton = false;
 			toRightButton = false;
 			if (crashed == false)
 			{
@@ -188,7 +188,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 				}
 				if (RALNEVAN.SpecialInput.RALNEVANCrossPlatformInputManager.GetButton("Left"))
 				{
-					toleftButton = true;
+					toLeftButton = true;
 				}
 				else if (RALNEVAN.SpecialInput.RALNEVANCrossPlatformInputManager.GetButton("Right"))
 				{
@@ -199,17 +199,17 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 				// clears a button press.
 				CatchNewJoystickActions();
 
-				steerA = 0;
+				steerInput = 0;
 				brake = false;
 				shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
 				// If both sides are set, right wins because it is checked last.
-				if (toleftButton)
+				if (toLeftButton)
 				{
-					steerA = -1;
+					steerInput = -1;
 				}
 				if (toRightButton)
 				{
-					steerA = 1;
+					steerInput = 1;
 				}
 				if (accelerateButton)
 				{
@@ -247,7 +247,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 			}
 			else
 			{
-				steerA = 0;
+				steerInput = 0;
 			}
 		}
 		/// <summary>
@@ -315,7 +315,7 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 				// Steering narrows with speed. s stays 1 up to speed 30, then grows, so at speed
 				// 90 the angle is a third of maxSteer.
 				float s = Mathf.Clamp(speed / maxSteerAngle, 1, maxSteerAngle);
-				w.collider.steerAngle = (steerA) * (w.maxSteer / s);
+				w.collider.steerAngle = steerInput * (w.maxSteer / s);
 			}
 		}
 		void HandleEngine()
@@ -418,19 +418,19 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 			{
 				actualWheelie = Mathf.MoveTowards(actualWheelie, 0, wheelieSpeed * 2 * Time.deltaTime);
 			}
-			rotationDeltaA = Quaternion.Euler(-actualWheelie, 0, inverseRotation - transform.localEulerAngles.z + engineRotation);
-			rotationDeltaB = Quaternion.Euler(0, 0, inverseRotation - transform.localEulerAngles.z);
+			mainBodyRotation = Quaternion.Euler(-actualWheelie, 0, inverseRotation - transform.localEulerAngles.z + engineRotation);
+			rollCorrection = Quaternion.Euler(0, 0, inverseRotation - transform.localEulerAngles.z);
 			// The rigidbody's Z roll is cancelled, while the visual lean and wheelie are applied
 			// only to MainBody.
-			myRigidbody.MoveRotation(myRigidbody.rotation * rotationDeltaB);
-			MainBody.localRotation = rotationDeltaA;
+			myRigidbody.MoveRotation(myRigidbody.rotation * rollCorrection);
+			MainBody.localRotation = mainBodyRotation;
 		}
         void HandleSteer()
         {
             // The bar angle eases toward the input. The body lean also grows with speed, reaching
             // full strength at speed 100.
-            steerB = Mathf.LerpAngle(steerB, steerA * -maxSteerAngle, Time.deltaTime * 10);
-            engineRotation = Mathf.LerpAngle(engineRotation, steerB * maxAllowedTurn * Mathf.Clamp(speed / 100, 0, 1), Time.deltaTime * 5);
+            steerBarAngle = Mathf.LerpAngle(steerBarAngle, steerInput * -maxSteerAngle, Time.deltaTime * 10);
+            engineRotation = Mathf.LerpAngle(engineRotation, steerBarAngle * maxAllowedTurn * Mathf.Clamp(speed / 100, 0, 1), Time.deltaTime * 5);
             if (bikeSteer)
             {
                 // Needs the front wheel at index 0, as set in AwakeExtended.
@@ -654,13 +654,13 @@ namespace RALNEVAN.OneClickMotorbikeCreator
 					tmpForward.stiffness = stiffness;
 					i.collider.forwardFriction = tmpForward;
 				}
-				WheelFrictionCurve tmpSidewayts = i.collider.sidewaysFriction;
+				WheelFrictionCurve tmpSideways = i.collider.sidewaysFriction;
 				{
-					tmpSidewayts.asymptoteValue = 0.75f;
-					tmpSidewayts.extremumSlip = 0.2f;
-					tmpSidewayts.asymptoteSlip = 0.5f;
-					tmpSidewayts.stiffness = stiffness;
-					i.collider.sidewaysFriction = tmpSidewayts;
+					tmpSideways.asymptoteValue = 0.75f;
+					tmpSideways.extremumSlip = 0.2f;
+					tmpSideways.asymptoteSlip = 0.5f;
+					tmpSideways.stiffness = stiffness;
+					i.collider.sidewaysFriction = tmpSideways;
 				}
 			}
 		}

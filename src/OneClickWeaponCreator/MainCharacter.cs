@@ -246,8 +246,6 @@ public class MainCharacter : GenericMainCharacter {
 	private Vector3 cameraBasePosition = Vector3.zero;
 	private int cameraRotationSign = 1;
 
-	private object Playerco;
-
 	void CreateCameraAndOthersSpline() {
 		cameraTremorSpline = new RALNEVAN.Generic.GenericSplineFunction();
 		cameraTremorSpline.AddPoint(new Vector3(0,0,0),false);
@@ -1127,22 +1125,22 @@ public class MainCharacter : GenericMainCharacter {
 					case cMainSpineRotationType.Z: MainSpineRotation.z = -actualRALNEVANFirstPersonController.GetMouseLook().CameraRotation.x;break;
 				}
 				Vector3 finalRotation = MainSpineRotation;
-				float aux = spineFixForForward;
+				float spineFix = spineFixForForward;
 				if (GetWeaponInHands()) {
 					if (GetMovingBackward()) {
-						aux = spineFixForForward;
+						spineFix = spineFixForForward;
 					}else if(GetMovingStrafeLeft() || GetMovingStrafeRight()) {
 						// Backward keeps the forward fix, and strafing takes priority over
 						// running.
-						aux = spineFixForLateral;
+						spineFix = spineFixForLateral;
 					}else if(GetRunning()) {
-						aux = spineFixForRunning;
+						spineFix = spineFixForRunning;
 					}
 				}
 				switch(MainSpineRotationType) {
-					case cMainSpineRotationType.X: finalRotation.x += aux; break;
-					case cMainSpineRotationType.Y: finalRotation.y += aux; break;
-					case cMainSpineRotationType.Z: finalRotation.z += aux; break;
+					case cMainSpineRotationType.X: finalRotation.x += spineFix; break;
+					case cMainSpineRotationType.Y: finalRotation.y += spineFix; break;
+					case cMainSpineRotationType.Z: finalRotation.z += spineFix; break;
 				}
 				// This runs in LateUpdate, so the rotation is added on top of the pose the
 				// animator wrote this frame.
@@ -1508,21 +1506,21 @@ public class MainCharacter : GenericMainCharacter {
 		lastTimeShootCounter = 2.0f;
 		
 		PlayWeaponShootSound();
-		GameObject adMisil = null;
+		GameObject freeMisil = null;
 		
 		// Missiles are taken from the first idle pool entry. When all are flying, no missile
 		// appears, yet ammo is still decremented below.
 		for (int i=0; i < misilList.Count; ++i) {
 			if (misilList[i].GetComponent<GenericPhyMisil>().GetIsWorking() == false) {
-				adMisil = misilList[i];
+				freeMisil = misilList[i];
 				break;
 			}
 		}
-		if (adMisil != null) {
+		if (freeMisil != null) {
 			ShowLight(0.25f);
-			adMisil.SetActive(true);
+			freeMisil.SetActive(true);
 			// The spawn point is 0.5 units in front of the launch zone.
-			adMisil.GetComponent<GenericPhyMisil>().ThrowMisil(this,GetActualWeapon(),GetActualWeaponLaunchZone().transform.position+0.5f*GetActualWeaponLaunchZone().transform.forward,GetActualWeaponLaunchZone().transform.rotation,GetActualWeaponLaunchZone().transform.forward);
+			freeMisil.GetComponent<GenericPhyMisil>().ThrowMisil(this,GetActualWeapon(),GetActualWeaponLaunchZone().transform.position+0.5f*GetActualWeaponLaunchZone().transform.forward,GetActualWeaponLaunchZone().transform.rotation,GetActualWeaponLaunchZone().transform.forward);
 		}
 
 		DecreaseActualWeaponActualBullets("ShootPhyMisil");
